@@ -1,0 +1,9 @@
+namespace DriverApp
+{
+    public interface ICameraAccess
+    {
+        void TakePhoto();
+
+
+    }
+}

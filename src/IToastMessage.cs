@@ -1,0 +1,8 @@
+namespace DriverApp
+{
+    public interface IToastMessage
+    {
+        void LongMessage(string Title, string Message, string Args, bool OverModal = false);
+        void ShortMessage(string Title, string Message, string Args, bool OverModal = false);
+    }
+}

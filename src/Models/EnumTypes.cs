@@ -1,0 +1,9 @@
+namespace DriverApp.Models
+{
+    public enum LoginResult { Success, Invalid, Network };
+    public delegate void VehicleFlagEventHandler(bool Result, VehicleModel Vehicle, bool CompletedChecks);
+    public delegate void FlagEventHandler(bool Result);
+    public delegate void MessageHandler(int Status, string Message);
+    public delegate void FileSuccessHandler(ref bool Success, ref string Filename);
+    public enum BrandEnum { Default, Belrivex, Raldatec, RennoMex}
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using DriverApp.Models;
+
+namespace DriverApp.Models
+{
+    public interface ILocation
+    {
+        Task<Coordinates> MyLocation();
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace DriverApp
+{
+    public class VCDropdownLine : Picker
+    {
+        public VCDropdownLine()
+        {
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using Xamarin.Forms;
+
+namespace DriverApp
+{
+    public class VCOnOffControl : VCQuestionControl
+    {
+        private Image mImage;
+        private Grid mGrid;
+        private Grid mBorder;
+        private Grid mParent;
+
+        public VCOnOffControl(bool ReadOnly, Models.VCAnswer Answer) : base(ReadOnly, Answer)
+        {
+            TapGestureRecognizer LTap = new TapGestureRecognizer();
+
+            mParent = new Grid();
+            mImage = new Image();
+            mBorder = new Grid();
+            mGrid = new Grid();
+
+            mBorder.HeightRequest = 50;
+            mBorder.WidthRequest = 50;
+            mBorder.HorizontalOptions = LayoutOptions.End;
+            mBorder.BackgroundColor = Color.DarkGray;
+            mBorder.Padding = new Thickness(3, 3, 3, 3);
+
+            mGrid.BackgroundColor = Color.Transparent;
+            mGrid.HorizontalOptions = LayoutOptions.Fill;
+            mGrid.VerticalOptions = LayoutOptions.Fill;
+
+            mImage.HorizontalOptions = LayoutOptions.Center;
+            mImage.VerticalOptions = LayoutOptions.Center;
+
+            if (fo.Response == null)
+            {
+                fo.Response = 0;
+            }
+
+            switch (fo.Response)
+            {
+                case 0:
+                    mImage.Source = "Empty.png";
+                    break;
+
+                case 1:
+                    mImage.Source = "Tick.png";
+                    break;
+
+                case 2:
+                    mImage.Source = "Remove.png";
+                    break;
+
+                default:
+                    mImage.Source = "Empty.png";
+                    break;
+            }
+
+            mGrid.Children.Add(mImage);
+            mBorder.Children.Add(mGrid);
+
+            Children.Add(mBorder);
+
+            mLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
+            mLabel.VerticalOptions = LayoutOptions.Center;
+            mLabel.VerticalTextAlignment = TextAlignment.Center;
+
+            HorizontalOptions = LayoutOptions.FillAndExpand;
+
+            LTap.Tapped += Tap;
+            GestureRecognizers.Add(LTap);
+        }
+
+        void Tap(object Sender, EventArgs Args)
+        {
+            if (fo != null)
+            {
+                if (int.TryParse(fo.Response.ToString(), out int Val))
+                {
+                    switch (Val)
+                    {
+                        case 0:
+                            fo.Response = 1;
+                            mImage.Source = "Tick.png";
+                            mBorder.BackgroundColor = Color.FromHex("#00d000");
+                            break;
+
+                        case 1:
+                            fo.Response = 2;
+                            mImage.Source = "Remove.png";
+                            mBorder.BackgroundColor = Color.FromHex("#a1260d");
+                            break;
+
+                        default:
+                            fo.Response = 0;
+
+                            mImage.Source = "Empty.png";
+                            mBorder.BackgroundColor = Color.DarkGray;
+                            break;
+                    }
+                }
+            }
+        }
+    }
+}

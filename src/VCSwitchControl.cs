@@ -1,0 +1,24 @@
+using Xamarin.Forms;
+
+namespace DriverApp
+{
+    public class VCSwitchControl : VCQuestionControl
+    {
+        private Switch mSwitch;
+
+        public VCSwitchControl(bool ReadOnly, Models.VCAnswer Answer) : base(ReadOnly, Answer)
+        {
+            mSwitch = new Switch();
+            mSwitch.HorizontalOptions = LayoutOptions.End;
+            mSwitch.IsToggled = Answer.Response != null && (int)Answer.Response == 1;
+            mSwitch.Toggled += MSwitch_Toggled;
+
+            Children.Add(mSwitch);
+        }
+
+        private void MSwitch_Toggled(object sender, ToggledEventArgs e)
+        {
+            fo.Response = mSwitch.IsToggled ? 1 : 2;
+        }
+    }
+}
