@@ -7,6 +7,11 @@ namespace DriverApp
 {
     public partial class App : Application
     {
+        void __InitComponentRuntime()
+        {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(App));
+        }
+
         [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         void InitializeComponent() { 
             if (global::Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(new global::Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery

@@ -22,6 +22,18 @@ namespace DriverApp
         public static string DefaultVan { get; } = "iVBORw0KGgoAAAANSUhEUgAAACcAAAAnCAYAAACMo1E1AAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8YQUAAAAJcEhZcwAADsMAAA7DAcdvqGQAAAVCSURBVFhHzZjrU1RlHMe/e3ZZkNsCC8lVBAQWkLtykZsKlb6wGEuql029bab+gCaL0ppe10yvmsYCo5kmSUQcNcyaNIubICQXBQVluYMLy3V7fj/OWUVWCPYs0+fFnuc5z9nd73me3+15NHDAqW8rbOahYVgePcLi4qJ8V10kSYK7hwf8/QzYERGBw4dfZC1JSVX6trayOWqvElf+8UnbwsKC3NsaNBoNDAYD3nv3HbtAukr0ofDB8fItF0bYbDaMj4+jvPyETb7F2GeOhNFVp9MhOCQYqcnJCA0LgU6r43G1WVpawvjEBG62tqGnuwdWq1UeAT48/j7r4o+PhGKyLbKD9PQ0FBbkw9fXh4ZchtU6i4cPH2Lnzkg0t9xEff2vPHtEREQ43n7rTY1Exq8Y/fbt21FUWOByYaNjY/il/gpqauswOTmJpIQEpKelws3NbXl8dIyv0gOhXiEzMx0+Pt5yzzV0dXWjovJ79Ny5g+IDRfDy8oLOTYfomCgxKb78zOzsLF+lacs0N4jQ0BC5pS5k8HNzc6i/chXfVZyGh94dpS8dgckUD61Wy88YfA3Yts2D28pKSvRFBa2wObWh3zebh/BzzTn8ce0a4uJicfRoKcLCQuUnlpEkDYcUQtGkvpqnGBgYQM25WnR1diMzIwOlLx9BQIC/PLo2LhV3u7MLVT/8iCGRbXJyskUUyBNLt00eXR+XiKNl6RSGX119FtPT08jK2oP8vFx4iHS1EVQXR8G1s6sLFy5cZCfIEHGzID/PbvgbQXVx3SLaX7x4GWMilmVn7UVx8QHOOptBVXGdwsbO1tSyjaWmpiA3Nwd6PefwTaGauIGBB/jpTDVH/KionWz8np7/3fgd4bQ4JY7Vnq8Txj+DoKBAHNhfxCWQszgtbmbGiqu//c4zR2GiuPggJ241cFpcU1MzOv65zV66v6gQsbti5BHncUpcT4/wzEuXsTA/j5SUZOEEyVx2qcWKXyL7uXu3F5Wnq/DJic/w9Ten0N8/YM91TzI4aMaZ6hoeMxqN2LsnE+7u7vKoOqwS1y9y4cjICKhc7+vtQ50IpsPDI/ITy1gsFrazqakpDhXp6akIEdWz2qwQR0uSk52FEmHUSm1FibuhsdFeY5Ft3Wrv4LqMXiY4OFgUimmbygDrscpA6E/i4+O4MiWotmptvcWBlaDIf/36DbvYEpEBnI1nz8Kh9VJdRcna09OT+4/E/rWpuYWF/nnjb152IkukJ7XChiMciiNI2PMlB+Ue0NbWjvaODrHETdz38/NDriiDXMkzxRGJiQm86SGs1hlRaVzisEGkidzp6v3GmuLIE1OSd8s9sHcSRmMAYnZFu8QJnmRNcQQlccVzl9EgPCwMgSK2uZp1xfn5GRAdHWXffHh7e4lZi9lwVbsZVoijGPY0JCIycgdfw8PDcOjQC6rmTwXOQnIiUiZComMoheGRUbn1GHqQ9rN5Yg9QduwVJCaYXDJrFrF/np2TN9OyLUtBgYHcIBobmh2exz0XFIS8fbnCO33sb6UmNGv3+/sxMTHJfb18LCHFCHtSKonevl7c+KvBHv23inv37nPppfwvTQLB0/DFl1/ZzGYz36Czi91JiYiLjYUx0Ag3N9ccgS0uLnHm6e3rQ0tLK/jMhuxOUCKCv9ixPV6jk59+blPOyCh+eYqqVu+uF8u4rkNvDiGEKh/LzDTm55YDO2EymfDG68dY1woD4iNXsjn5DbYSpeB4rexVu6YV4oiKyiqxxIOwiM3KvNgUs4u7AHIsrU7LJ07+Af584pSft2+Vnv8pwL/6cAB3vr9LBwAAAABJRU5ErkJggg==";
         public static string RennoMexLogo { get; } = "";
         public static string WelviNoLogo { get; } = "";
+        public static string DefaultApi { get; } = "https://login.brand-c.example/api/api/driver/";
+
+        // The level and camera art is missing: each is a blank 1x1 placeholder PNG.
+        const string BlankImage = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=";
+        public static string Green { get; } = BlankImage;
+        public static string GreenSolid { get; } = BlankImage;
+        public static string Amber { get; } = BlankImage;
+        public static string AmberSolid { get; } = BlankImage;
+        public static string Red { get; } = BlankImage;
+        public static string RedSolid { get; } = BlankImage;
+        public static string Camera { get; } = BlankImage;
+        public static string Tick { get; } = BlankImage;
 
         public App(BrandEnum Brand)
         {
@@ -44,7 +56,7 @@ namespace DriverApp
                     Application.Current.Resources.MergedDictionaries.Add(new Themes.WelviNoTheme());
                     break;
                 default:
-                    Api.ApiUrl = new Uri("https://login.brand-c.example/api/api/driver/");
+                    Api.ApiUrl = new Uri(DefaultApi);
                     break;
             }
 

@@ -7,6 +7,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 using DriverApp.Models;
+using Application = Xamarin.Forms.Application;
 
 namespace DriverApp
 {

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Application = Xamarin.Forms.Application;
 
 namespace DriverApp
 {
@@ -76,7 +77,7 @@ namespace DriverApp
                     txtUsername.Text = mCache.Login.Username;
                     txtPassword.Text = mCache.Login.Password;
 
-                    if (App.Instance.Brand == BrandEnum.TrackViaTrackerApp)
+                    if (App.Instance.Brand == BrandEnum.Default)
                     {
                         //  Always load the logo and the theme for the last login account if signed in
                         var lAccount = await App.Api.Storage.LoadAccountLogoFromStorage(mCache.Login.ID);
@@ -138,7 +139,7 @@ namespace DriverApp
                     }
                     else
                     {
-                        if ((await App.Api.ResetPassword(email)) == NetworkResult.OK)
+                        if ((await App.Api.ResetPassword(email)) == LoginResult.Success)
                             await DisplayAlert("Password Reset", "Please respond to the reactivation email which has been sent to " + email, "OK");
                         else
                             await DisplayAlert("", "Unable to reset password at the moment", "OK");
@@ -192,7 +193,7 @@ namespace DriverApp
                     actLoading.IsRunning = true;                    
 
                     var lResult = await App.Api.Login(txtUsername.Text, txtPassword.Text, chkLogin.IsToggled);
-                    if (lResult == LoginResult.OK)
+                    if (lResult == LoginResult.Success)
                     {
                         var lAccount = await App.Api.GetAccountLogo();
                         if (lAccount != null)

@@ -8,6 +8,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Essentials;
 using DriverApp.Models;
 using GalaSoft.MvvmLight.Messaging;
+using Application = Xamarin.Forms.Application;
 
 namespace DriverApp
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using DriverApp.Models;
-using DriverApp.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 
 namespace DriverApp
 {

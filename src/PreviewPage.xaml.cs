@@ -1,6 +1,3 @@
-using DriverApp.BL;
-using DriverApp.BL.ManagersData;
-using DriverApp.Managers;
 using DriverApp.Models;
 using PCLStorage;
 using System;

@@ -28,7 +28,7 @@ namespace DriverApp
 
             if (Answer.Response == null)
             {
-                this.Answer.Response = DateTime.Now.Date.ToString("dd/MM/yyyy");
+                this.mAnswer.Response = DateTime.Now.Date.ToString("dd/MM/yyyy");
             }
             else if (DateTime.TryParse(Answer.Response.ToString(), out lDate))
             {
@@ -41,7 +41,7 @@ namespace DriverApp
 
         private void MDate_DateSelected(object sender, DateChangedEventArgs e)
         {
-            Answer.Response = mDate.Date.ToString("dd/MM/yyyy"); 
+            mAnswer.Response = mDate.Date.ToString("dd/MM/yyyy"); 
         }
     }
 }

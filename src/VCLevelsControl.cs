@@ -147,7 +147,7 @@ namespace DriverApp
         {
             if(OnPhotoRequired != null)
             {
-                OnPhotoRequired(fo, null);
+                OnPhotoRequired(mAnswer, null);
             }
         }
 
@@ -156,15 +156,15 @@ namespace DriverApp
             bool PhotoRequired = false;
             int Existing = -1;
 
-            if (fo.Response != null)
+            if (mAnswer.Response != null)
             {
-                int.TryParse(fo.Response.ToString(), out Existing);
+                int.TryParse(mAnswer.Response.ToString(), out Existing);
             }
 
             if (sender == mGreen)
             {
                 PhotoRequired = Existing == 1;
-                fo.Response = 1;
+                mAnswer.Response = 1;
 
                 mGreen.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.GreenSolid)));
                 mAmber.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Amber)));
@@ -178,11 +178,11 @@ namespace DriverApp
                 {
                     if((mPhotoRequirements & 1) > 0)
                     {
-                        OnPhotoRequired(fo, null);
+                        OnPhotoRequired(mAnswer, null);
                     }
                     else if(PhotoRequired)
                     {
-                        OnPhotoRequired(fo, null);
+                        OnPhotoRequired(mAnswer, null);
                     }
                 }
             }
@@ -190,7 +190,7 @@ namespace DriverApp
             {
                 PhotoRequired = Existing == 2;
 
-                fo.Response = 2;
+                mAnswer.Response = 2;
 
                 mGreen.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Green)));
                 mAmber.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.AmberSolid)));
@@ -204,11 +204,11 @@ namespace DriverApp
                 {
                     if ((mPhotoRequirements & 2) > 0)
                     {
-                        OnPhotoRequired(fo, null);
+                        OnPhotoRequired(mAnswer, null);
                     }
                     else if (PhotoRequired)
                     {
-                        OnPhotoRequired(fo, null);
+                        OnPhotoRequired(mAnswer, null);
                     }
                 }
             }
@@ -216,7 +216,7 @@ namespace DriverApp
             {
                 PhotoRequired = Existing == 3;
 
-                fo.Response = 3;
+                mAnswer.Response = 3;
 
                 mGreen.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Green)));
                 mAmber.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Amber)));
@@ -230,11 +230,11 @@ namespace DriverApp
                 {
                     if ((mPhotoRequirements & 4) > 0)
                     {
-                        OnPhotoRequired(fo, null);
+                        OnPhotoRequired(mAnswer, null);
                     }
                     else if (PhotoRequired)
                     {
-                        OnPhotoRequired(fo, null);
+                        OnPhotoRequired(mAnswer, null);
                     }
                 }
             }

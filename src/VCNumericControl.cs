@@ -16,7 +16,7 @@ namespace DriverApp
 
             if (Double.TryParse(mText.Text, out lNumeric))
             {
-                this.Answer.Response = lNumeric;
+                this.mAnswer.Response = lNumeric;
             }
         }
     }

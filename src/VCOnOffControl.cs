@@ -32,12 +32,12 @@ namespace DriverApp
             mImage.HorizontalOptions = LayoutOptions.Center;
             mImage.VerticalOptions = LayoutOptions.Center;
 
-            if (fo.Response == null)
+            if (mAnswer.Response == null)
             {
-                fo.Response = 0;
+                mAnswer.Response = 0;
             }
 
-            switch (fo.Response)
+            switch (mAnswer.Response)
             {
                 case 0:
                     mImage.Source = "Empty.png";
@@ -73,26 +73,26 @@ namespace DriverApp
 
         void Tap(object Sender, EventArgs Args)
         {
-            if (fo != null)
+            if (mAnswer != null)
             {
-                if (int.TryParse(fo.Response.ToString(), out int Val))
+                if (int.TryParse(mAnswer.Response.ToString(), out int Val))
                 {
                     switch (Val)
                     {
                         case 0:
-                            fo.Response = 1;
+                            mAnswer.Response = 1;
                             mImage.Source = "Tick.png";
                             mBorder.BackgroundColor = Color.FromHex("#00d000");
                             break;
 
                         case 1:
-                            fo.Response = 2;
+                            mAnswer.Response = 2;
                             mImage.Source = "Remove.png";
                             mBorder.BackgroundColor = Color.FromHex("#a1260d");
                             break;
 
                         default:
-                            fo.Response = 0;
+                            mAnswer.Response = 0;
 
                             mImage.Source = "Empty.png";
                             mBorder.BackgroundColor = Color.DarkGray;

@@ -113,7 +113,7 @@ namespace DriverApp
         void MSlider_ThumbTouchUp(object sender, DragThumbEventArgs e)
         {
             Boolean lRequirePhoto = false;
-            if (OnPhotoRequired != null && mPhotoRequirements != null && !this.Answer.IsPhotoValid) 
+            if (OnPhotoRequired != null && mPhotoRequirements != null && !this.mAnswer.IsPhotoValid) 
             {
                 switch (mPhotoRequirements.Value) 
                 {
@@ -135,7 +135,7 @@ namespace DriverApp
                 {
                     Device.StartTimer(new TimeSpan(0, 0, 0, 0, 250), () =>
                     {
-                        OnPhotoRequired(Answer, null);
+                        OnPhotoRequired(mAnswer, null);
                         return false;
                     });
                 }
@@ -144,8 +144,8 @@ namespace DriverApp
 
         void MSlider_ValueChanging(object sender, ValueEventArgs e)
         {
-            Answer.Response = (Int32)mSlider.Value;
-            mValue.Text = Answer.Response.ToString();
+            mAnswer.Response = (Int32)mSlider.Value;
+            mValue.Text = mAnswer.Response.ToString();
         }
     }
 }

@@ -40,9 +40,9 @@ namespace DriverApp
 
         private void MCanvas_CanvasRendered(bool Success)
         {
-            if (fo.Response != null)
+            if (mAnswer.Response != null)
             {
-                mSig = Newtonsoft.Json.JsonConvert.DeserializeObject<Models.SignatureModel>(fo.Response.ToString());
+                mSig = Newtonsoft.Json.JsonConvert.DeserializeObject<Models.SignatureModel>(mAnswer.Response.ToString());
 
                 if (mSig != null)
                 {
@@ -65,7 +65,7 @@ namespace DriverApp
         private void LPage_SignatureAdded(Models.SignatureModel Signature)
         {
             mCanvas.ActiveSignature = Signature;
-            fo.Response = Newtonsoft.Json.JsonConvert.SerializeObject(Signature);
+            mAnswer.Response = Newtonsoft.Json.JsonConvert.SerializeObject(Signature);
         }
 
         private void OrientationChanged(Models.SignatureModel Signature)

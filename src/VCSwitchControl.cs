@@ -18,7 +18,7 @@ namespace DriverApp
 
         private void MSwitch_Toggled(object sender, ToggledEventArgs e)
         {
-            fo.Response = mSwitch.IsToggled ? 1 : 2;
+            mAnswer.Response = mSwitch.IsToggled ? 1 : 2;
         }
     }
 }

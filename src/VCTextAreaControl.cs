@@ -39,7 +39,7 @@ namespace DriverApp
 
         protected virtual void MText_Unfocused(object sender, FocusEventArgs e)
         {
-            this.Answer.Response = mText.Text;
+            this.mAnswer.Response = mText.Text;
         }
 
         public override string Prompt

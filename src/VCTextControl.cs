@@ -35,7 +35,7 @@ namespace DriverApp
 
         protected virtual void MText_Unfocused(object sender, FocusEventArgs e)
         {
-            this.Answer.Response = mText.Text;
+            this.mAnswer.Response = mText.Text;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace DriverApp
 
             if (Answer.Response == null)
             {
-                this.Answer.Response = DateTime.Now.ToString("HH:mm");
+                this.mAnswer.Response = DateTime.Now.ToString("HH:mm");
             }
             else if (TimeSpan.TryParse(Answer.Response.ToString(), out lTime))
             {
@@ -43,7 +43,7 @@ namespace DriverApp
 
         private void MTime_Unfocused(object sender, FocusEventArgs e)
         {
-            this.Answer.Response = mTime.Time.Hours.ToString("00") + ":" + mTime.Time.Minutes.ToString("00");
+            this.mAnswer.Response = mTime.Time.Hours.ToString("00") + ":" + mTime.Time.Minutes.ToString("00");
         }
     }
 }

@@ -58,7 +58,7 @@ namespace DriverApp
 
         private void MText_Unfocused(object sender, FocusEventArgs e)
         {
-            fo.Text = mText.Text;
+            mAnswer.Text = mText.Text;
         }
 
         protected override void opt_Clicked(object sender, EventArgs e)
@@ -90,7 +90,7 @@ namespace DriverApp
         {
             if (IsChecked)
             {
-                fo.Response = Value;
+                mAnswer.Response = Value;
 
                 if(mYes.Answer != Value)
                 {
@@ -107,9 +107,9 @@ namespace DriverApp
                     mOther.IsToggled = false;
                 }
 
-                if(OnPhotoRequired != null && mPhotoRequirements == (int)fo.Response)
+                if(OnPhotoRequired != null && mPhotoRequirements == (int)mAnswer.Response)
                 {
-                    OnPhotoRequired(fo, null);
+                    OnPhotoRequired(mAnswer, null);
                 }
             }
         }

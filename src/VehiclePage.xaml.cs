@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using System.IO;
+using Application = Xamarin.Forms.Application;
 
 namespace DriverApp
 {

@@ -1,5 +1,3 @@
-using DriverApp.Services;
-using DriverApp.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

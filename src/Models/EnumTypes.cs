@@ -5,5 +5,6 @@ namespace DriverApp.Models
     public delegate void FlagEventHandler(bool Result);
     public delegate void MessageHandler(int Status, string Message);
     public delegate void FileSuccessHandler(ref bool Success, ref string Filename);
+    public static class MessageLevel { public const int Error = 0; }
     public enum BrandEnum { Default, Belrivex, Raldatec, RennoMex}
 }
