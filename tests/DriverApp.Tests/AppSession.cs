@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DriverApp.Models;
+using DriverApp.Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DriverApp.Tests
+{
+    /// <summary>
+    /// The app started as the start does, on the phone stand-in, with its storage in a fresh
+    /// temporary folder; commands go through the phone as a person's touches do.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public AppSession()
+        {
+            Storage = Path.Combine(Path.GetTempPath(), "driverapp-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("DRIVERAPP_STORAGE", Storage);
+        }
+
+        public string Storage { get; }
+        public Phone Phone { get; private set; }
+        public string Screen { get; private set; }
+
+        /// <summary>Starts the app as a new process of it would: nothing kept in memory from an earlier start.</summary>
+        public AppSession Start(BrandEnum Brand = BrandEnum.Default)
+        {
+            App.SerialNo = null;
+            App.OverrideTheme = false;
+            Phone = Console.Program.Start(Brand);
+            Screen = Phone.Show();
+            return this;
+        }
+
+        /// <summary>Runs console commands; {Text} in a command stands for the number of the element showing Text.</summary>
+        public string Do(params string[] Commands)
+        {
+            foreach (string lCommand in Commands)
+            {
+                Screen = Phone.Execute(Regex.Replace(lCommand, @"\{([^}]+)\}", m => Number(m.Groups[1].Value).ToString()));
+            }
+            return Screen;
+        }
+
+        /// <summary>The number of the first usable element whose line shows Text.</summary>
+        public int Number(string Text)
+        {
+            var lLine = Screen.Split('\n').FirstOrDefault(x => x.StartsWith("[") && x.Contains(Text));
+            Assert.True(lLine != null, "no [N] " + Text + " on\n" + Screen);
+            return int.Parse(lLine.Substring(1, lLine.IndexOf(']') - 1));
+        }
+
+        /// <summary>Lets the app run until the screen shows Text.</summary>
+        public string WaitFor(string Text, int Seconds = 15)
+        {
+            for (int i = 0; i < Seconds * 4 && !Screen.Contains(Text); i++)
+            {
+                System.Threading.Thread.Sleep(250);
+                Screen = Phone.Show();
+            }
+            Assert.Contains(Text, Screen);
+            return Screen;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("DRIVERAPP_STORAGE", null);
+            try { Directory.Delete(Storage, true); } catch (IOException) { }
+        }
+    }
+}
