@@ -90,7 +90,7 @@ namespace DriverApp.Stubs
                     {
                         foreach (var lTap in lView.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                         {
-                            SendTapped.Invoke(lTap, new object[] { lView });
+                            lTap.SendTapped(lView);
                         }
                         LocationTap.GetTapped(lView)?.Execute(new Point(lView.Width / 2, lView.Height / 2));
                     }

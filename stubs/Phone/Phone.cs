@@ -25,7 +25,6 @@ namespace DriverApp.Stubs
         static readonly Rectangle Screen = new Rectangle(0, 0, ScreenWidth, ScreenHeight);
         static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement)
             .GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-        static readonly MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
 
         readonly List<Page> mModals = new List<Page>();
         readonly List<Dialog> mDialogs = new List<Dialog>();

@@ -106,7 +106,7 @@ namespace DriverApp.Stubs
                     if (lRow.Length > 0)
                     {
                         mControls.Add(new Control { Target = lCells[i], List = lList, Row = i });
-                        Text.AppendLine("[" + mControls.Count + "] row: " + lRow);
+                        Text.AppendLine("[" + mControls.Count + "] row: " + lRow + (lList.SelectedItem != null && lList.SelectedItem == lCells[i].BindingContext ? " (selected)" : ""));
                     }
                 }
                 return;
