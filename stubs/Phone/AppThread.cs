@@ -9,8 +9,9 @@ using System.Threading.Tasks;
 
 namespace DriverApp.Stubs
 {
-    public class AppThread : SynchronizationContext, IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    public class AppThread : SynchronizationContext, IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
     {
+        readonly List<IDisposable> mSubscriptions = new List<IDisposable>();
         readonly BlockingCollection<Action> mQueue = new BlockingCollection<Action>();
         readonly Thread mThread;
         int mRunning;
@@ -21,7 +22,7 @@ namespace DriverApp.Stubs
 
         public AppThread()
         {
-            DiagnosticListener.AllListeners.Subscribe(this);
+            mSubscriptions.Add(DiagnosticListener.AllListeners.Subscribe(this));
             mThread = new Thread(Loop) { IsBackground = true, Name = "app" };
             mThread.Start();
         }
@@ -34,8 +35,27 @@ namespace DriverApp.Stubs
 
         public void Enqueue(Action Work)
         {
-            Interlocked.Increment(ref mRunning);
-            mQueue.Add(Work);
+            lock (mQueue)
+            {
+                if (!mQueue.IsAddingCompleted)
+                {
+                    Interlocked.Increment(ref mRunning);
+                    mQueue.Add(Work);
+                }
+            }
+        }
+
+        /// <summary>The app's process ends: nothing more runs on this thread.</summary>
+        public void Dispose()
+        {
+            lock (mQueue)
+            {
+                mQueue.CompleteAdding();
+            }
+            lock (mSubscriptions)
+            {
+                mSubscriptions.ForEach(x => x.Dispose());
+            }
         }
 
         /// <summary>Runs Work on the app thread and waits for its result.</summary>
@@ -70,13 +90,13 @@ namespace DriverApp.Stubs
             }), null, Interval, Timeout.InfiniteTimeSpan);
         }
 
-        /// <summary>Waits until nothing is queued or running and no web request is out, for a moment.</summary>
+        /// <summary>Waits until nothing is queued or running (here or on its way from the pool) and no web request is out, for a moment.</summary>
         public void WaitIdle(int QuietMilliseconds = 150, int TimeoutSeconds = 30)
         {
             var lLimit = Stopwatch.StartNew();
             while (lLimit.Elapsed.TotalSeconds < TimeoutSeconds)
             {
-                bool lQuiet = Volatile.Read(ref mRunning) == 0 && Volatile.Read(ref mHttpInFlight) == 0 &&
+                bool lQuiet = Volatile.Read(ref mRunning) == 0 && Volatile.Read(ref mHttpInFlight) == 0 && ThreadPool.PendingWorkItemCount == 0 &&
                     Stopwatch.GetElapsedTime(Interlocked.Read(ref mLastWork)).TotalMilliseconds >= QuietMilliseconds;
                 if (lQuiet)
                 {
@@ -91,6 +111,10 @@ namespace DriverApp.Stubs
             SetSynchronizationContext(this);
             foreach (Action lWork in mQueue.GetConsumingEnumerable())
             {
+                if (mQueue.IsAddingCompleted)
+                {
+                    break;
+                }
                 try
                 {
                     lWork();
@@ -112,7 +136,10 @@ namespace DriverApp.Stubs
         {
             if (Listener.Name == "HttpHandlerDiagnosticListener")
             {
-                Listener.Subscribe(this, (Name, _, _) => Name.StartsWith("System.Net.Http.HttpRequestOut"));
+                lock (mSubscriptions)
+                {
+                    mSubscriptions.Add(Listener.Subscribe(this, (Name, _, _) => Name.StartsWith("System.Net.Http.HttpRequestOut")));
+                }
             }
         }
 

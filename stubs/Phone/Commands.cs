@@ -37,7 +37,7 @@ namespace DriverApp.Stubs
                         string[] lPoints = lRest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         Draw(int.Parse(lPoints[0]), lPoints.Skip(1).Select(x => x.Split(',')).Select(x => new Point(Number(x[0]), Number(x[1]))).ToArray());
                         break;
-                    case "answer": Answer(lWords.Length > 1 ? lRest : null); break;
+                    case "answer": Answer(lWords.Length > 1 ? (lRest == "\"\"" ? "" : lRest) : null); break;
                     case "menu": Menu(); break;
                     case "back": Back(); break;
                     case "wait": System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Number(lRest))); break;

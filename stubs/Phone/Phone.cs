@@ -18,7 +18,7 @@ using Application = Xamarin.Forms.Application;
 
 namespace DriverApp.Stubs
 {
-    public partial class Phone : INavigation
+    public partial class Phone : INavigation, IDisposable
     {
         public const double ScreenWidth = 360;
         public const double ScreenHeight = 640;
@@ -64,6 +64,15 @@ namespace DriverApp.Stubs
                 mApp.SendStart();
                 return true;
             });
+        }
+
+        /// <summary>Switches the phone off: the app's thread stops and no dialog reaches this screen any more.</summary>
+        public void Dispose()
+        {
+            Thread.Dispose();
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
         }
 
         /// <summary>The toasts shown since the last screen.</summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using DriverApp.Models;
 using DriverApp.Stubs;
+using Microsoft.AspNetCore.Builder;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -20,15 +21,61 @@ namespace DriverApp.Tests
         {
             Storage = Path.Combine(Path.GetTempPath(), "driverapp-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("DRIVERAPP_STORAGE", Storage);
+            ServerData = Storage + "-server.json";
+        }
+
+        /// <summary>Starts the driver API stand-in on a free loopback port, and points the app at it as its server page does.</summary>
+        public AppSession WithServer()
+        {
+            StartServer();
+            new StorageModel().SaveToStorage(new CacheModel { ApiUrl = ApiUrl }).Wait();
+            return this;
+        }
+
+        /// <summary>Starts the server stand-in again on its port, with the state it saved.</summary>
+        public void StartServer()
+        {
+            Server = DriverApi.DriverApiServer.Create(new[] { "--urls", ApiUrl == null ? "http://127.0.0.1:0" : new Uri(ApiUrl).GetLeftPart(UriPartial.Authority), "--DRIVERAPI_DATA", ServerData });
+            Server.StartAsync().Wait();
+            ApiUrl = Server.Urls.First() + "/api/driver/";
+        }
+
+        public void StopServer()
+        {
+            Server.StopAsync().Wait();
+            Server = null;
+        }
+
+        /// <summary>Signs in from the sign-in screen.</summary>
+        public string SignIn(string Username = "ann@fleet.example", string Password = "driver1", bool RememberMe = false)
+        {
+            Do("type {Your Email} " + Username, "type {Password} " + Password);
+            if (RememberMe)
+            {
+                Do("tap {check box}");
+            }
+            return Do("tap {(Login)}");
+        }
+
+        /// <summary>Signs in and takes a vehicle to the landing page.</summary>
+        public string ToLanding(string Registration = "AB12 CDE")
+        {
+            SignIn();
+            Do("type {SEARCH} " + Registration, "select {" + Registration + "}", "tap {(Select)}");
+            return Do("tap {" + Registration + "}");
         }
 
         public string Storage { get; }
+        public string ServerData { get; }
+        public string ApiUrl { get; private set; }
+        public WebApplication Server { get; private set; }
         public Phone Phone { get; private set; }
         public string Screen { get; private set; }
 
         /// <summary>Starts the app as a new process of it would: nothing kept in memory from an earlier start.</summary>
         public AppSession Start(BrandEnum Brand = BrandEnum.Default)
         {
+            Phone?.Dispose();
             App.SerialNo = null;
             App.OverrideTheme = false;
             Phone = Console.Program.Start(Brand);
@@ -68,8 +115,10 @@ namespace DriverApp.Tests
 
         public void Dispose()
         {
+            Phone?.Dispose();
+            Server?.StopAsync().Wait();
             Environment.SetEnvironmentVariable("DRIVERAPP_STORAGE", null);
-            try { Directory.Delete(Storage, true); } catch (IOException) { }
+            try { Directory.Delete(Storage, true); File.Delete(ServerData); } catch (IOException) { }
         }
     }
 }
