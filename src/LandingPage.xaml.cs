@@ -35,7 +35,7 @@ namespace DriverApp {
 				if (NavPage is MessagingDetail || NavPage is ProfilePage || NavPage is CompletedChecklistsPage) {
 					this.Home();
 				} else {
-					return true;
+					NavPage.SendBackButtonPressed();
 				}
 			}
 			return true;

@@ -163,7 +163,8 @@ namespace DriverApp.Stubs
                     return lBusy.IsRunning ? "(busy...)" : null;
                 case Image lImage:
                     string lName = lImage.Source is FileImageSource lFile && !string.IsNullOrEmpty(lFile.File) ? lFile.File : "image";
-                    return LocationTap.GetTapped(lImage) != null ? "picture " + (int)lImage.Width + "x" + (int)lImage.Height + " (tap N X Y)" : Usable ? lName : null;
+                    return LocationTap.GetTapped(lImage) != null ? "picture " + (int)lImage.Width + "x" + (int)lImage.Height + " (tap N X Y)" :
+                        Usable || lImage.Source is StreamImageSource || lName != "image" ? lName : null;
                 case Layout lLayout when Item.GetType().GetProperty("IsToggled")?.PropertyType == typeof(bool) && !Usable && Touchable(lLayout.Children.OfType<View>().FirstOrDefault(x => x.IsVisible)):
                     Usable = true;
                     return "check box:" + Toggled(Item);

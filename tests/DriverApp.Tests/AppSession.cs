@@ -83,14 +83,21 @@ namespace DriverApp.Tests
             return this;
         }
 
-        /// <summary>Runs console commands; {Text} in a command stands for the number of the element showing Text.</summary>
+        /// <summary>Runs console commands; {Text} in a command stands for the number of the element showing Text, {Label+K} for the K-th after Label.</summary>
         public string Do(params string[] Commands)
         {
             foreach (string lCommand in Commands)
             {
-                Screen = Phone.Execute(Regex.Replace(lCommand, @"\{([^}]+)\}", m => Number(m.Groups[1].Value).ToString()));
+                Screen = Phone.Execute(Regex.Replace(lCommand, @"\{([^}]+)\}", m => Ref(m.Groups[1].Value).ToString()));
             }
             return Screen;
+        }
+
+        // {Text} is the element showing Text; {Label+K} the K-th one after the line showing Label.
+        int Ref(string Text)
+        {
+            var lAfter = Regex.Match(Text, @"^(.*)\+(\d+)$");
+            return lAfter.Success ? After(lAfter.Groups[1].Value, int.Parse(lAfter.Groups[2].Value)) : Number(Text);
         }
 
         /// <summary>The number of the first usable element whose line shows Text.</summary>
@@ -99,6 +106,14 @@ namespace DriverApp.Tests
             var lLine = Screen.Split('\n').FirstOrDefault(x => x.StartsWith("[") && x.Contains(Text));
             Assert.True(lLine != null, "no [N] " + Text + " on\n" + Screen);
             return int.Parse(lLine.Substring(1, lLine.IndexOf(']') - 1));
+        }
+
+        /// <summary>The number of the K-th usable element after the line showing Label (the level images of a question, say).</summary>
+        public int After(string Label, int K = 1)
+        {
+            var lLines = Screen.Split('\n').SkipWhile(x => !x.Contains(Label)).Skip(1).Where(x => x.StartsWith("[")).ToList();
+            Assert.True(lLines.Count >= K, "no " + K + " [N] after " + Label + " on\n" + Screen);
+            return int.Parse(lLines[K - 1].Substring(1, lLines[K - 1].IndexOf(']') - 1));
         }
 
         /// <summary>Lets the app run until the screen shows Text.</summary>
