@@ -138,6 +138,8 @@ namespace DriverApp.Tests
             JsonNode lGeneral = Assert.Single(Assert.Single(StoredChecklists)["GeneralPhotos"].AsArray());
             Assert.Equal("Mirror", (string)lGeneral["Name"]);
             Assert.Equal((string)lGeneral["PhotoGuid"], (string)Assert.Single(StoredPhotos)["PhotoGuid"]);
+            ChecklistModel lBack = App.Api.GetChecklist((int)Assert.Single(StoredChecklists)["ID"], true).Result;
+            Assert.Equal(Pictures.Png(64, 48), lBack.GeneralPhotos.Single().Photo);
         }
 
         [Fact]
