@@ -17,6 +17,10 @@ namespace DriverApp.Stubs
             string[] lWords = (Line ?? "").Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             string lVerb = lWords.Length > 0 ? lWords[0].ToLowerInvariant() : "show";
             string lRest = lWords.Length > 1 ? string.Join(" ", lWords.Skip(1)) : "";
+            if (TopDialog != null && lVerb != "answer" && lVerb != "wait" && lVerb != "show")
+            {
+                return "a dialog is open: answer it first\n" + Show();
+            }
             try
             {
                 switch (lVerb)

@@ -1,6 +1,7 @@
 // Part of the phone stand-in: the device services the app asks DependencyService for. The camera
 // opens the app's own PreviewPage; its native view takes the "photo" from the image file that the
-// setting DRIVERAPP_CAMERA names. GPS answers the setting DRIVERAPP_LOCATION ("lat,lon").
+// setting DRIVERAPP_CAMERA names. A scroll view's native view scrolls at once. GPS answers the setting
+// DRIVERAPP_LOCATION ("lat,lon").
 using System;
 using System.Globalization;
 using System.IO;
@@ -15,16 +16,37 @@ namespace DriverApp.Stubs
 {
     public partial class Phone
     {
-        readonly ConditionalWeakTable<CMCameraPreview, object> mCameras = new ConditionalWeakTable<CMCameraPreview, object>();
+        readonly ConditionalWeakTable<Element, object> mNativeViews = new ConditionalWeakTable<Element, object>();
+
+        /// <summary>A scroll view's native view: it scrolls where asked at once and says so.</summary>
+        void NativeScrollView(ScrollView Scroller)
+        {
+            if (mNativeViews.TryGetValue(Scroller, out _))
+            {
+                return;
+            }
+            mNativeViews.Add(Scroller, null);
+            ((IScrollViewController)Scroller).ScrollToRequested += (_, e) =>
+            {
+                Point lTo = e.Mode == ScrollToMode.Element
+                    ? ((IScrollViewController)Scroller).GetScrollPositionForElement((VisualElement)e.Element, e.Position)
+                    : new Point(e.ScrollX, e.ScrollY);
+                Thread.Enqueue(() =>
+                {
+                    ((IScrollViewController)Scroller).SetScrolledPosition(lTo.X, lTo.Y);
+                    ((IScrollViewController)Scroller).SendScrollFinished();
+                });
+            };
+        }
 
         /// <summary>The camera's native view: a photo request reads the camera file and hands it to the photo the checklist waits for.</summary>
         void CameraView(CMCameraPreview Preview)
         {
-            if (mCameras.TryGetValue(Preview, out _))
+            if (mNativeViews.TryGetValue(Preview, out _))
             {
                 return;
             }
-            mCameras.Add(Preview, null);
+            mNativeViews.Add(Preview, null);
             Preview.PhotoRequested += (ref bool Result, ref string Filename) =>
             {
                 Filename = Environment.GetEnvironmentVariable("DRIVERAPP_CAMERA");

@@ -107,13 +107,52 @@ namespace DriverApp.Stubs
 
         void MainPageChanged()
         {
-            mShownMain?.SendDisappearing();
+            if (mShownMain is MasterDetailPage lOld)
+            {
+                lOld.PropertyChanging -= DetailChanging;
+                lOld.PropertyChanged -= DetailChanged;
+            }
+            Disappear(mShownMain);
             mShownMain = mApp.MainPage;
+            if (mShownMain is MasterDetailPage lNew)
+            {
+                lNew.PropertyChanging += DetailChanging;
+                lNew.PropertyChanged += DetailChanged;
+            }
             Realize();
             if (mModals.Count == 0)
             {
-                mShownMain?.SendAppearing();
+                Appear(mShownMain);
             }
+        }
+
+        // A flyout's detail comes and goes as the platform shows it.
+        void DetailChanging(object Sender, Xamarin.Forms.PropertyChangingEventArgs e)
+        {
+            if (e.PropertyName == nameof(MasterDetailPage.Detail) && mModals.Count == 0)
+            {
+                ((MasterDetailPage)Sender).Detail?.SendDisappearing();
+            }
+        }
+
+        void DetailChanged(object Sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(MasterDetailPage.Detail) && mModals.Count == 0)
+            {
+                ((MasterDetailPage)Sender).Detail?.SendAppearing();
+            }
+        }
+
+        static void Appear(Page Shown)
+        {
+            Shown?.SendAppearing();
+            (Shown as MasterDetailPage)?.Detail?.SendAppearing();
+        }
+
+        static void Disappear(Page Gone)
+        {
+            (Gone as MasterDetailPage)?.Detail?.SendDisappearing();
+            Gone?.SendDisappearing();
         }
 
         #region Showing pages
@@ -134,6 +173,10 @@ namespace DriverApp.Stubs
                     if (lElement is Models.CMCameraPreview lCamera)
                     {
                         CameraView(lCamera);
+                    }
+                    if (lElement is ScrollView lScroller)
+                    {
+                        NativeScrollView(lScroller);
                     }
                     lAll.AddRange(((IElementController)lElement).LogicalChildren.Where(x => !lAll.Contains(x)));
                     if (lElement is ListView lList && lList.HeaderElement != null && !lAll.Contains(lList.HeaderElement))
@@ -167,7 +210,7 @@ namespace DriverApp.Stubs
 
         public Task PushModalAsync(Page Modal, bool Animated)
         {
-            (mModals.Count > 0 ? mModals.Last() : mApp.MainPage)?.SendDisappearing();
+            Disappear(mModals.Count > 0 ? mModals.Last() : mApp.MainPage);
             mModals.Add(Modal);
             Realize();
             Modal.SendAppearing();
@@ -183,7 +226,7 @@ namespace DriverApp.Stubs
             {
                 mModals.Remove(lModal);
                 lModal.SendDisappearing();
-                (mModals.Count > 0 ? mModals.Last() : mApp.MainPage)?.SendAppearing();
+                Appear(mModals.Count > 0 ? mModals.Last() : mApp.MainPage);
             }
             return Task.FromResult(lModal);
         }
