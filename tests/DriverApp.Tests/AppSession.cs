@@ -40,6 +40,10 @@ namespace DriverApp.Tests
             ApiUrl = Server.Urls.First() + "/api/driver/";
         }
 
+        /// <summary>A part of the server stand-in's saved state: Checklists, Photos, Threads, Sessions.</summary>
+        public System.Text.Json.Nodes.JsonArray Stored(string Name) =>
+            (System.Text.Json.Nodes.JsonArray)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(ServerData))[Name];
+
         public void StopServer()
         {
             Server.StopAsync().Wait();
@@ -135,5 +139,18 @@ namespace DriverApp.Tests
             Environment.SetEnvironmentVariable("DRIVERAPP_STORAGE", null);
             try { Directory.Delete(Storage, true); File.Delete(ServerData); } catch (IOException) { }
         }
+    }
+
+    /// <summary>Tests that begin on the landing page, signed in with a vehicle, the server stand-in running.</summary>
+    public abstract class OnTheLandingPage : IDisposable
+    {
+        protected readonly AppSession mSession = new AppSession().WithServer();
+
+        protected OnTheLandingPage()
+        {
+            mSession.Start().ToLanding();
+        }
+
+        public void Dispose() => mSession.Dispose();
     }
 }

@@ -29,9 +29,9 @@ namespace DriverApp.Tests
             mSession.Dispose();
         }
 
-        JsonArray StoredChecklists => (JsonArray)JsonNode.Parse(File.ReadAllText(mSession.ServerData))["Checklists"];
+        JsonArray StoredChecklists => mSession.Stored("Checklists");
 
-        JsonArray StoredPhotos => (JsonArray)JsonNode.Parse(File.ReadAllText(mSession.ServerData))["Photos"];
+        JsonArray StoredPhotos => mSession.Stored("Photos");
 
         static string Response(JsonNode Checklist, int Question) =>
             Checklist["Answers"].AsArray().First(x => (int)x["Question"] == Question)["Response"]?.ToString();

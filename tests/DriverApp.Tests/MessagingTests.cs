@@ -8,19 +8,8 @@ using Xunit;
 
 namespace DriverApp.Tests
 {
-    public class MessagingTests : IDisposable
+    public class MessagingTests : OnTheLandingPage
     {
-        readonly AppSession mSession = new AppSession().WithServer();
-
-        public MessagingTests()
-        {
-            mSession.Start().ToLanding();
-        }
-
-        public void Dispose() => mSession.Dispose();
-
-        JsonArray Threads => (JsonArray)JsonNode.Parse(File.ReadAllText(mSession.ServerData))["Threads"];
-
         [Fact]
         public void AThreadIsReadAndAnswered()
         {
@@ -34,7 +23,7 @@ namespace DriverApp.Tests
             Assert.Contains("toast: Message successfully sent", mSession.Screen);
             Assert.Contains("Ann Driver, " + DateTime.Now.ToString("dd/MM/yy"), mSession.Screen);
             Assert.Contains("Will do", mSession.Screen);
-            Assert.All(Threads[0]["Messages"].AsArray(), x => Assert.True((bool)x["IsRead"]));
+            Assert.All(mSession.Stored("Threads")[0]["Messages"].AsArray(), x => Assert.True((bool)x["IsRead"]));
             Assert.Contains("row: Office | Please check", mSession.Do("tap {(CANCEL)}"));
         }
 
@@ -46,7 +35,7 @@ namespace DriverApp.Tests
 
             mSession.Do("select {row: Workshop}", "type {Write a message} Brake light out", "tap {(SEND)}");
 
-            JsonNode lThread = Threads.Single(x => (int)x["AdminID"] == 2);
+            JsonNode lThread = mSession.Stored("Threads").Single(x => (int)x["AdminID"] == 2);
             Assert.Equal("Brake light out", (string)lThread["Messages"][0]["Message"]);
             mSession.Do("tap {(CANCEL)}", "wait 5.5");
             Assert.Contains("row: Workshop | Brake light out", mSession.Screen);
@@ -63,7 +52,7 @@ namespace DriverApp.Tests
             Assert.Contains("-- dialog: No Recipient", mSession.Screen);
 
             mSession.Do("answer OK", "type {picker} 1", "tap {(SEND)}");
-            Assert.Contains(Threads, x => (int)x["AdminID"] == 1 && (string)x["Messages"][0]["Message"] == "Hello");
+            Assert.Contains(mSession.Stored("Threads"), x => (int)x["AdminID"] == 1 && (string)x["Messages"][0]["Message"] == "Hello");
         }
 
         [Fact]

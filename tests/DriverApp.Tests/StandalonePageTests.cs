@@ -7,17 +7,8 @@ using Xunit;
 namespace DriverApp.Tests
 {
     /// <summary>Pages and controls that no screen of the app opens, each shown the way a caller would show it.</summary>
-    public class StandalonePageTests : IDisposable
+    public class StandalonePageTests : OnTheLandingPage
     {
-        readonly AppSession mSession = new AppSession().WithServer();
-
-        public StandalonePageTests()
-        {
-            mSession.Start().ToLanding();
-        }
-
-        public void Dispose() => mSession.Dispose();
-
         T Push<T>(Func<T> Create) where T : Page
         {
             T lPage = mSession.Phone.Thread.Invoke(() =>

@@ -8,19 +8,8 @@ using Xunit;
 
 namespace DriverApp.Tests
 {
-    public class UploadQueueTests : IDisposable
+    public class UploadQueueTests : OnTheLandingPage
     {
-        readonly AppSession mSession = new AppSession().WithServer();
-
-        public UploadQueueTests()
-        {
-            mSession.Start().ToLanding();
-        }
-
-        public void Dispose() => mSession.Dispose();
-
-        JsonArray Stored(string Name) => (JsonArray)JsonNode.Parse(File.ReadAllText(mSession.ServerData))[Name];
-
         void SubmitAccidentReport(string Weather)
         {
             mSession.Do("menu", "select {ACCIDENT REPORT FORM}", "type {Weather/Road Conditions+1} " + Weather, "tap {(NEXT)}", "tap {(CONFIRM)}");
@@ -43,7 +32,7 @@ namespace DriverApp.Tests
 
             Assert.Empty(App.Api.MQ);
             Assert.DoesNotContain("Accident report form", mSession.Screen);
-            Assert.Equal("Wet", (string)Stored("Checklists").Single()["Answers"][2]["Response"]);
+            Assert.Equal("Wet", (string)mSession.Stored("Checklists").Single()["Answers"][2]["Response"]);
             Assert.DoesNotContain("PENDING UPLOADS (", mSession.Do("menu"));
         }
 
@@ -60,7 +49,7 @@ namespace DriverApp.Tests
             Assert.True(App.Api.FlushQueue().Result);
 
             Assert.Contains("Dry", Assert.Single(App.Api.MQ).Request);
-            Assert.Equal("Wet", (string)Stored("Checklists").Single()["Answers"][2]["Response"]);
+            Assert.Equal("Wet", (string)mSession.Stored("Checklists").Single()["Answers"][2]["Response"]);
         }
 
         [Fact]
@@ -88,8 +77,8 @@ namespace DriverApp.Tests
             mSession.Do("menu", "select {SIGN OUT}");
 
             Assert.IsType<MainPage>(Application.Current.MainPage);
-            Assert.Single(Stored("Checklists"));
-            Assert.Empty(Stored("Sessions"));
+            Assert.Single(mSession.Stored("Checklists"));
+            Assert.Empty(mSession.Stored("Sessions"));
         }
 
         [Fact]
