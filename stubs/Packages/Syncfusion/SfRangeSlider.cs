@@ -37,12 +37,12 @@ namespace Syncfusion.SfRangeSlider.XForms
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(SfRangeSlider), 0d,
             coerceValue: (Bindable, Value) => ((SfRangeSlider)Bindable).Coerce((double)Value),
             propertyChanged: (Bindable, Old, New) => ((SfRangeSlider)Bindable).ValueChanging?.Invoke(Bindable, new ValueEventArgs((double)New)));
-        public static readonly BindableProperty LabelColorProperty = BindableProperty.Create(nameof(LabelColor), typeof(Color), typeof(SfRangeSlider), Color.Default);
-        public static readonly BindableProperty TickColorProperty = BindableProperty.Create(nameof(TickColor), typeof(Color), typeof(SfRangeSlider), Color.Default);
-        public static readonly BindableProperty TrackColorProperty = BindableProperty.Create(nameof(TrackColor), typeof(Color), typeof(SfRangeSlider), Color.Default);
-        public static readonly BindableProperty TrackSelectionColorProperty = BindableProperty.Create(nameof(TrackSelectionColor), typeof(Color), typeof(SfRangeSlider), Color.Default);
-        public static readonly BindableProperty KnobColorProperty = BindableProperty.Create(nameof(KnobColor), typeof(Color), typeof(SfRangeSlider), Color.Default);
-        public static readonly BindableProperty ThumbBorderColorProperty = BindableProperty.Create(nameof(ThumbBorderColor), typeof(Color), typeof(SfRangeSlider), Color.Default);
+        public static readonly BindableProperty LabelColorProperty = BindableProperty.Create("LabelColor", typeof(Color), typeof(SfRangeSlider), Color.Default);
+        public static readonly BindableProperty TickColorProperty = BindableProperty.Create("TickColor", typeof(Color), typeof(SfRangeSlider), Color.Default);
+        public static readonly BindableProperty TrackColorProperty = BindableProperty.Create("TrackColor", typeof(Color), typeof(SfRangeSlider), Color.Default);
+        public static readonly BindableProperty TrackSelectionColorProperty = BindableProperty.Create("TrackSelectionColor", typeof(Color), typeof(SfRangeSlider), Color.Default);
+        public static readonly BindableProperty KnobColorProperty = BindableProperty.Create("KnobColor", typeof(Color), typeof(SfRangeSlider), Color.Default);
+        public static readonly BindableProperty ThumbBorderColorProperty = BindableProperty.Create("ThumbBorderColor", typeof(Color), typeof(SfRangeSlider), Color.Default);
 
         public event EventHandler<ValueEventArgs> ValueChanging;
         public event EventHandler<DragThumbEventArgs> ThumbTouchUp;
@@ -69,13 +69,6 @@ namespace Syncfusion.SfRangeSlider.XForms
             get { return (double)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
-
-        public Color LabelColor { get => (Color)GetValue(LabelColorProperty); set => SetValue(LabelColorProperty, value); }
-        public Color TickColor { get => (Color)GetValue(TickColorProperty); set => SetValue(TickColorProperty, value); }
-        public Color TrackColor { get => (Color)GetValue(TrackColorProperty); set => SetValue(TrackColorProperty, value); }
-        public Color TrackSelectionColor { get => (Color)GetValue(TrackSelectionColorProperty); set => SetValue(TrackSelectionColorProperty, value); }
-        public Color KnobColor { get => (Color)GetValue(KnobColorProperty); set => SetValue(KnobColorProperty, value); }
-        public Color ThumbBorderColor { get => (Color)GetValue(ThumbBorderColorProperty); set => SetValue(ThumbBorderColorProperty, value); }
 
         /// <summary>What the platform calls when the finger leaves the thumb.</summary>
         public void ReleaseThumb()
