@@ -30,7 +30,7 @@ namespace DriverApp
             {
                 this.mAnswer.Response = DateTime.Now.Date.ToString("dd/MM/yyyy");
             }
-            else if (DateTime.TryParse(Answer.Response.ToString(), out lDate))
+            else if (DateTime.TryParseExact(Answer.Response.ToString(), "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out lDate))
             {
                 mDate.Date = lDate;
             }

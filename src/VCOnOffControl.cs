@@ -37,7 +37,8 @@ namespace DriverApp
                 mAnswer.Response = 0;
             }
 
-            switch (mAnswer.Response)
+            int.TryParse(mAnswer.Response.ToString(), out int lResponse);
+            switch (lResponse)
             {
                 case 0:
                     mImage.Source = "Empty.png";

@@ -10,7 +10,7 @@ namespace DriverApp
         {
             mSwitch = new Switch();
             mSwitch.HorizontalOptions = LayoutOptions.End;
-            mSwitch.IsToggled = Answer.Response != null && (int)Answer.Response == 1;
+            mSwitch.IsToggled = Answer.Response != null && int.TryParse(Answer.Response.ToString(), out int lResponse) && lResponse == 1;
             mSwitch.Toggled += MSwitch_Toggled;
 
             Children.Add(mSwitch);

@@ -32,7 +32,7 @@ namespace DriverApp
             {
                 this.mAnswer.Response = DateTime.Now.ToString("HH:mm");
             }
-            else if (TimeSpan.TryParse(Answer.Response.ToString(), out lTime))
+            if (TimeSpan.TryParse(Answer.Response.ToString(), out lTime))
             {
                 mTime.Time = lTime;
             }

@@ -1300,7 +1300,6 @@ namespace DriverApp.Models
                     lPage.Sections.Add(lSection);
                     lChecklist.Template.Pages.Add(lPage);
                     //-------------------------------------------------------
-                    lChecklist.StartCheck();
                 }
                 catch (Exception lEx)
                 {

@@ -40,6 +40,8 @@ namespace DriverApp.Models
                         return "Vehicle check";
                     case MessageType.PhotoUpload:
                         return "Photo upload";
+                    case MessageType.RoadsideInspection:
+                        return "Roadside inspection report";
                     default:
                         return "";
                 }

@@ -104,14 +104,20 @@ namespace DriverApp.Tests
         [Fact]
         public void AnAccidentReportUsesTheAppsOwnFormOverTwoPages()
         {
-            mSession.Do("select {ACCIDENT REPORT FORM}", "type {Date+1} 17/12/2026", "type {Weather/Road Conditions+1} Wet", "tap {(NEXT)}");
+            mSession.Do("select {ACCIDENT REPORT FORM}");
+            Assert.Contains("time: " + App.Api.ActiveChecklist.Answers.First(x => x.Question == 2).Response, mSession.Screen);
+            mSession.Do("type {Date+1} 04/11/2026", "type {Weather/Road Conditions+1} Wet", "tap {(NEXT)}");
             Assert.Contains("OTHER DRIVERS/VEHICLE INFORMATION", mSession.Screen);
+            Assert.Contains("date: 04/11/2026", mSession.Do("tap {(BACK)}"));
+            mSession.Do("tap {(NEXT)}");
 
             mSession.Do("type {Owner's Name+1} B. Smith", "tap {(CONFIRM)}");
 
             Assert.Contains("toast: Accident report successfully submitted", mSession.Screen);
             JsonNode lStored = Assert.Single(StoredChecklists);
             Assert.Equal(1, (int)lStored["ChecklistType"]);
+            Assert.Equal(18, lStored["Answers"].AsArray().Count);
+            Assert.Equal("04/11/2026", Response(lStored, 1));
             Assert.Equal("Wet", Response(lStored, 3));
             Assert.Equal("B. Smith", Response(lStored, 8));
         }

@@ -132,28 +132,29 @@ namespace DriverApp.Tests
         [Fact]
         public void TheSwitchControlAnswersOneForOnAndTwoForOff()
         {
-            var lAnswer = new VCAnswer();
+            var lAnswer = Newtonsoft.Json.JsonConvert.DeserializeObject<VCAnswer>("{\"Response\":1}");
             Host(() => new VCSwitchControl(false, lAnswer));
+            Assert.Contains("switch: on", mSession.Screen);
 
-            mSession.Do("type {switch} on");
-            Assert.Equal(1, lAnswer.Response);
             mSession.Do("type {switch} off");
             Assert.Equal(2, lAnswer.Response);
+            mSession.Do("type {switch} on");
+            Assert.Equal(1, lAnswer.Response);
         }
 
         [Fact]
         public void TheOnOffControlCyclesEmptyTickCross()
         {
-            var lAnswer = new VCAnswer();
+            var lAnswer = Newtonsoft.Json.JsonConvert.DeserializeObject<VCAnswer>("{\"Response\":1}");
             Host(() => new VCOnOffControl(false, lAnswer));
-            Assert.Equal(0, lAnswer.Response);
+            Assert.Contains("Tick.png", mSession.Screen);
 
-            mSession.Do("tap {(tap)}");
-            Assert.Equal(1, lAnswer.Response);
             mSession.Do("tap {(tap)}");
             Assert.Equal(2, lAnswer.Response);
             mSession.Do("tap {(tap)}");
             Assert.Equal(0, lAnswer.Response);
+            mSession.Do("tap {(tap)}");
+            Assert.Equal(1, lAnswer.Response);
         }
 
         [Fact]

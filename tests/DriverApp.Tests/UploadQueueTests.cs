@@ -82,6 +82,15 @@ namespace DriverApp.Tests
         }
 
         [Fact]
+        public void AQueuedRoadsideReportIsTitledOnPendingUploads()
+        {
+            mSession.StopServer();
+            mSession.Do("menu", "select {ROADSIDE INSPECTION REPORT}", "type {DETECTED ISSUES} Mirror loose", "tap {(CONFIRM)}");
+
+            Assert.Contains("row: Roadside inspection report | Status: Queued", mSession.Do("menu", "select {PENDING UPLOADS}"));
+        }
+
+        [Fact]
         public void BackOnPendingUploadsGoesHome()
         {
             mSession.StopServer();
