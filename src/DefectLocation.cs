@@ -10,10 +10,10 @@ namespace DriverApp
         {
         }
 
-        public DefectLocation(double x, double y)
+        public DefectLocation(double X, double Y)
         {
-            X = x;
-            Y = y;
+            this.X = X;
+            this.Y = Y;
         }
 
         public double X { get; set; }
