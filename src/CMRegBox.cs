@@ -100,6 +100,7 @@ namespace DriverApp
             {
                 mText.IsVisible = !value;
                 mRegLabel.IsVisible = value;
+                mRegLabel.Text = mText.Text;
             }
         }
 

@@ -39,6 +39,7 @@ namespace DriverApp
                 foreach (VCQuestion Q in Section.Questions)
                 {
                     LAnswer = App.Api.ActiveChecklist.Answers.Find(x => x.Question == Q.ID);
+                    LControl = null;
 
                     switch (Q.QuestionType)
                     {
@@ -108,7 +109,7 @@ namespace DriverApp
             }
             catch (Exception E)
             {
-
+                App.Api.MessageHandler(E.Message);
             }
         }
 

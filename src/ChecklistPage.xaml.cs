@@ -58,6 +58,7 @@ namespace DriverApp
             List<VCQuestionControl> lQuestions = new List<VCQuestionControl>();
             VCAnswer lPhotoAnswer;
             CMSectionControl lFrame = null;
+            CMSectionControl lImageFrame = null;
 
             try
             {
@@ -117,6 +118,7 @@ namespace DriverApp
                                     lFrame.PhotoRequired += LFrame_PhotoRequired;
                                     if (lFrame.HasImageControl)
                                     {
+                                        lImageFrame = lFrame;
                                         mChecklist.RowDefinitions[i].Height = GridLength.Star;
 
                                         lFrame.DefectAdded += LFrame_DefectAdded;
@@ -234,11 +236,20 @@ namespace DriverApp
                                 mChecklist.Children.Add(lFrm);
 
                                 if (lCheck.PhotoGeneral != null)
+                                {
+                                    lCheck.PhotoGeneral.PhotoTaken -= PhotoAnswer_PhotoTaken;
                                     lCheck.PhotoGeneral.PhotoTaken += PhotoAnswer_PhotoTaken;
+                                }
                                 else if (lCheck.PhotoQuestion.QuestionType == QuestionTypeEnum.Image)
+                                {
+                                    lCheck.PhotoDefect.PhotoTaken -= PhotoAnswer_PhotoTaken;
                                     lCheck.PhotoDefect.PhotoTaken += PhotoAnswer_PhotoTaken;
+                                }
                                 else
+                                {
+                                    lCheck.PhotoAnswer.PhotoTaken -= PhotoAnswer_PhotoTaken;
                                     lCheck.PhotoAnswer.PhotoTaken += PhotoAnswer_PhotoTaken;
+                                }
 
 
                                 btnNext.IsVisible = false;
@@ -261,20 +272,20 @@ namespace DriverApp
                         scrMain.Content = mChecklist;
 
                         // lay out the defects once the image section is on screen
-                        if (lFrame != null && lFrame.HasImageControl)
+                        if (lImageFrame != null)
                         {
                             if (mReadOnly)
                             {
                                 actSubmit.IsRunning = true;
                                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                 {
-                                    lFrame.LayoutDefects();
+                                    lImageFrame.LayoutDefects();
                                     actSubmit.IsRunning = false;
                                     return false;
                                 });
                             }
                             else
-                                lFrame.LayoutDefects();
+                                lImageFrame.LayoutDefects();
                         }
 
                     }
@@ -489,7 +500,7 @@ namespace DriverApp
             }
             catch (Exception ex)
             {
-
+                ErrorHandler(ex.Message);
             }
         }
 
@@ -668,7 +679,8 @@ namespace DriverApp
                                 }
                                 catch (Exception ex)
                                 {
-
+                                    ErrorHandler(ex.Message);
+                                    return;
                                 }
                             }
                         }
@@ -863,7 +875,7 @@ namespace DriverApp
             }
             catch (Exception ex)
             {
-
+                ErrorHandler(ex.Message);
             }
             finally
             {

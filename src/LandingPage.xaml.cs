@@ -22,6 +22,7 @@ namespace DriverApp {
 		private MessageQPage mPendingUploadsPage;
 
 		private bool mRunning = true;
+		private int mTimer;
 
 		public LandingPage() {
 			InitializeComponent();
@@ -324,6 +325,7 @@ namespace DriverApp {
 		private async void MasterDetailPage_Appearing(object sender, EventArgs e) {
 			try {
 				mRunning = true;
+				int lTimer = ++mTimer;
 
 				await App.Api.StartLocationServices();
 
@@ -332,7 +334,7 @@ namespace DriverApp {
 						ExecuteTasks();
 					}
 					
-					return (this.mRunning); //Indicate timer has to keep on running
+					return (this.mRunning && lTimer == mTimer); //Indicate timer has to keep on running
 				});
 			} catch(Exception err) {
 				ErrorHandler(0, err.Message);

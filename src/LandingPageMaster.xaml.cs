@@ -70,7 +70,7 @@ namespace DriverApp
                 imgProfile.GestureRecognizers.Add(tGesture);
 
 
-                txtVehicle.Text = DriverApp.App.Api.ActiveVehicle.Name;
+                txtVehicle.Text = DriverApp.App.Api.ActiveVehicle?.Name;
                 txtVehicle.Submit += TxtVehicle_Submit;
             }
             catch (Exception excep) { }

@@ -225,6 +225,7 @@ namespace DriverApp
             catch (Exception ex)
             {
                 lblError.Text = ex.Message;
+                lblError.IsVisible = true;
             }
             finally
             {

@@ -106,6 +106,8 @@ namespace DriverApp
                     if (LogoChanged != null)
                         LogoChanged(this, null);
                 }
+                else
+                    App.Api.MessageHandler("Unable to update logo at this time");
             }
             catch (Exception lError)
             { }

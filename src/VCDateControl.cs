@@ -20,6 +20,7 @@ namespace DriverApp
 
             mDate.HorizontalOptions = LayoutOptions.End;
             mDate.DateSelected += MDate_DateSelected;
+            mDate.IsEnabled = !ReadOnly;
             mDate.VerticalOptions = LayoutOptions.Center;
             mDate.HeightRequest = 32;   
             mDate.WidthRequest = 100; 

@@ -125,7 +125,7 @@ namespace DriverApp
                         Image img = (Image)sender;
                         double lScale = 1;
                         double lMargin = 0;
-                        if (mOriginalSize.Height > mOriginalSize.Width)
+                        if (img.Width * mOriginalSize.Height > img.Height * mOriginalSize.Width)
                         {
                             lScale = img.Height / mOriginalSize.Height;
                             double lWidth = mOriginalSize.Width * lScale;
@@ -135,7 +135,7 @@ namespace DriverApp
                             mBounds.Left = lMargin;
                             mBounds.Right = img.Width - lMargin;
                         }
-                        else if (mOriginalSize.Width > mOriginalSize.Height)
+                        else if (img.Width * mOriginalSize.Height < img.Height * mOriginalSize.Width)
                         {
                             lScale = img.Width / mOriginalSize.Width;
                             lMargin = (img.Height - (mOriginalSize.Height * lScale)) / 2;

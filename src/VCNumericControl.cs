@@ -18,6 +18,10 @@ namespace DriverApp
             {
                 this.mAnswer.Response = lNumeric;
             }
+            else if (String.IsNullOrEmpty(mText.Text))
+            {
+                this.mAnswer.Response = null;
+            }
         }
     }
 }

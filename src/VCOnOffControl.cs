@@ -46,10 +46,12 @@ namespace DriverApp
 
                 case 1:
                     mImage.Source = "Tick.png";
+                    mBorder.BackgroundColor = Color.FromHex("#00d000");
                     break;
 
                 case 2:
                     mImage.Source = "Remove.png";
+                    mBorder.BackgroundColor = Color.FromHex("#a1260d");
                     break;
 
                 default:

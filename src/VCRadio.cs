@@ -21,7 +21,7 @@ namespace DriverApp
         /// Setting this property directly skips the IsToggled setter, so neither the styling nor
         /// Checked follows it.
         /// </summary>
-        public static readonly BindableProperty IsToggledProperty = BindableProperty.CreateAttached(propertyName: nameof(IsToggled), returnType: typeof(bool), declaringType: typeof(bool), defaultValue: false, defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty IsToggledProperty = BindableProperty.CreateAttached(propertyName: nameof(IsToggled), returnType: typeof(bool), declaringType: typeof(VCRadio), defaultValue: false, defaultBindingMode: BindingMode.TwoWay);
 
         public VCRadio()
         {

@@ -33,9 +33,14 @@ namespace DriverApp
             LBtn.TextColor = Color.White;
             LBtn.HorizontalOptions = LayoutOptions.Center;
             LBtn.Clicked += LSign_Clicked;
+            LBtn.IsEnabled = !ReadOnly;
 
+            RowDefinitions.Add(new RowDefinition { Height = new GridLength(0, GridUnitType.Auto) });
             Children.Add(mCanvas);
+            Grid.SetColumn(mCanvas, 1);
             Children.Add(LBtn);
+            Grid.SetColumn(LBtn, 1);
+            Grid.SetRow(LBtn, 1);
         }
 
         private void MCanvas_CanvasRendered(bool Success)

@@ -20,6 +20,7 @@ namespace DriverApp
             this.RowSpacing = 0;
 
             this.Children.Add(mLayout);
+            Grid.SetColumn(mLayout, 1);
         }
 
         private void LSwitch_Toggled(VCSwitch Sender, int Value, bool IsToggled)
@@ -38,7 +39,7 @@ namespace DriverApp
             {
                 // Switching the others off re-enters this handler once for each. The outer call
                 // writes Response last, so the sender's Value wins.
-                Response = Value;
+                Response = IsToggled ? Value : 0;
                 if (IsToggled)
                 {
                     foreach (VCSwitch lSwitch in mOptions)

@@ -12,8 +12,10 @@ namespace DriverApp
             mSwitch.HorizontalOptions = LayoutOptions.End;
             mSwitch.IsToggled = Answer.Response != null && int.TryParse(Answer.Response.ToString(), out int lResponse) && lResponse == 1;
             mSwitch.Toggled += MSwitch_Toggled;
+            mSwitch.IsEnabled = !ReadOnly;
 
             Children.Add(mSwitch);
+            Grid.SetColumn(mSwitch, 1);
         }
 
         private void MSwitch_Toggled(object sender, ToggledEventArgs e)

@@ -25,6 +25,7 @@ namespace DriverApp
             mTime.HeightRequest = 32;  
 
             mTime.Unfocused += MTime_Unfocused;
+            mTime.IsEnabled = !ReadOnly;
 
             TimeSpan lTime;
 

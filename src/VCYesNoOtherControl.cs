@@ -37,7 +37,7 @@ namespace DriverApp
 
             mText = new CMTextArea() { HeightRequest = 50, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Center, BorderRadius = 10, BorderWidth = 10, HasPadding = HasPaddingEnum.Full, BorderColor = Color.FromHex("868686"), PlaceholderColor = Color.FromHex("868686"), IsReadOnly = ReadOnly };
             mText.Placeholder = "OTHER COMMENTS";
-            mText.IsVisible = false;
+            mText.IsVisible = mOther.IsToggled;
             mText.Unfocused += MText_Unfocused;
 
             if(Answer.Text != null)

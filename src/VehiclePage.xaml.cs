@@ -59,6 +59,8 @@ namespace DriverApp
 
         private async void TxtSearch_Submit(object sender, EventArgs e)
         {
+            if (actLoading.IsRunning)
+                return;
             try
             {
                 if (!actLoading.IsRunning)

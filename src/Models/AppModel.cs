@@ -289,7 +289,7 @@ namespace DriverApp.Models
             try
             {
                 HttpClient lClient = PrepareRequest();
-                HttpResponseMessage lResponse = await lClient.GetAsync("SearchVehicles?Name=" + VehicleName);
+                HttpResponseMessage lResponse = await lClient.GetAsync("SearchVehicles?Name=" + Uri.EscapeDataString(VehicleName));
                 if (lResponse != null && lResponse.IsSuccessStatusCode)
                 {
                     lContent = await lResponse.Content.ReadAsStringAsync();
@@ -356,12 +356,16 @@ namespace DriverApp.Models
                 }
                 if (App.Instance.Brand == BrandEnum.RennoMex)
                 {
+                    if (lResult == null)
+                        lResult = new DriverLogoModel();
                     lResult.LogoBase64 = App.RennoMexLogo;
                     UseTheme("RennoMex");
                     return lResult;
                 }
                 else if(App.Instance.Brand == BrandEnum.Belrivex)
                 {
+                    if (lResult == null)
+                        lResult = new DriverLogoModel();
                     lResult.LogoBase64 = App.WelviNoLogo;
                     UseTheme("WelviNo");
                     return lResult;
@@ -976,6 +980,8 @@ namespace DriverApp.Models
         {
             bool lResult = false;
             MessageQueue lValue;
+            if (mPauseQ)
+                return lResult;
             try
             {
                 if (!mPauseQ)
@@ -1084,7 +1090,7 @@ namespace DriverApp.Models
                     if (lLocation.ValidCoordinates)
                     {
                         App.CurrentLocation = lLocation;
-                        return false;
+                        return true;
                     }
                     else
                     {

@@ -124,6 +124,7 @@ namespace DriverApp.Models
         {
             try
             {
+                mIndex++;
                 mPageIndex++;
                 if (mPageIndex >= Template.Pages.Count)
                 {

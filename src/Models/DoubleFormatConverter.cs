@@ -13,7 +13,7 @@ namespace DriverApp.Models
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            writer.WriteValue($"{value:N4}");
+            writer.WriteValue(((double)value).ToString("F4", System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }

@@ -110,6 +110,7 @@ namespace DriverApp.Models
             }
             catch (Exception Ex)
             {
+                mLogoCache = null;
             }
             return mLogoCache;
         }
@@ -149,6 +150,7 @@ namespace DriverApp.Models
             }
             catch (Exception Ex)
             {
+                mAccountLogoCache = null;
             }
             return mAccountLogoCache;
         }

@@ -64,6 +64,21 @@ namespace DriverApp.Tests
         }
 
         [Fact]
+        public void AQuestionOfNoKnownTypeShowsNoControl()
+        {
+            using var lSession = new AppSession();
+            var lState = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            lState["Templates"][0]["Body"]["Pages"][0]["Sections"][2]["Questions"].AsArray().Add(new JsonObject { ["ID"] = 12, ["QuestionType"] = 11, ["Name"] = "Ride comfort" });
+            File.WriteAllText(lSession.ServerData, lState.ToJsonString());
+            lSession.WithServer().Start().ToLanding();
+
+            lSession.Do("select {VEHICLE CHECK}");
+
+            Assert.Contains("Lights working\n", lSession.Screen);
+            Assert.DoesNotContain("Ride comfort", lSession.Screen);
+        }
+
+        [Fact]
         public void ATemplateWithNoPagesIsReported()
         {
             using var lSession = new AppSession();

@@ -48,6 +48,8 @@ namespace DriverApp.Tests
             mSession.Do("select {VEHICLE CHECK}");
             Assert.Contains("MILEAGE", mSession.Screen);
             AnswerFirstPage();
+            mSession.Do("tap {Lights working+1}", "type {OTHER COMMENTS} Left indicator slow", "tap {(NEXT)}", "tap {(BACK)}");
+            Assert.Contains("OTHER COMMENTS: Left indicator slow", mSession.Screen);
             mSession.Do("tap {(NEXT)}", "type {Fuel card number+1} FC-1", "type {Interior condition} Clean", "type {Last service date+1} 01/12/2026",
                 "type {Time of check+1} 07:30", "type {Fuel level+1} 50", "tap {(NEXT)}");
             Assert.Contains("BODYWORK", mSession.Screen);
@@ -60,7 +62,7 @@ namespace DriverApp.Tests
             Assert.Contains("toast: Vehicle check successfully submitted", mSession.Screen);
             Assert.IsType<LandingPageDetail>(((NavigationPage)((LandingPage)Application.Current.MainPage).Detail).CurrentPage);
             JsonNode lStored = Assert.Single(StoredChecklists);
-            Assert.Equal("12,345.0000", Response(lStored, 1));
+            Assert.Equal("12345.0000", Response(lStored, 1));
             Assert.Equal("1", Response(lStored, 2));
             Assert.Equal("1", Response(lStored, 4));
             Assert.Equal("FC-1", Response(lStored, 6));
@@ -70,6 +72,11 @@ namespace DriverApp.Tests
             Assert.Equal("50", Response(lStored, 10));
             Assert.Equal(3, lStored["Signature"]["Lines"][0]["Points"].AsArray().Count);
             Assert.Equal("51.5000", (string)lStored["Latitude"]);
+            Assert.Equal("3", Response(lStored, 5));
+
+            mSession.Do("menu", "select {COMPLETED VEHICLE CHECKS}", "select {AB12 CDE}");
+            Assert.Contains("OTHER COMMENTS: Left indicator slow", mSession.Screen);
+            Assert.Contains("\ndate: 01/12/2026\nTime of check\ntime: 07:30\n", mSession.Do("tap {(NEXT)}"));
         }
 
         void SignAndConfirm()
@@ -155,7 +162,8 @@ namespace DriverApp.Tests
             AnswerFirstPage();
             mSession.Do("tap {(NEXT)}", "type {Fuel level+1} 50", "tap {(NEXT)}", "tap {picture} 170 120");
             Assert.Contains("<DENT> <SCRATCH> <CRACK> <CANCEL>", mSession.Screen);
-            mSession.Do("answer DENT");
+            mSession.Do("answer DENT", "tap {picture} 20 120");
+            Assert.DoesNotContain("-- dialog", mSession.Screen);
             Assert.Contains("1. DENT", mSession.Screen);
 
             mSession.Do("tap {picture} 100 100", "answer CANCEL");

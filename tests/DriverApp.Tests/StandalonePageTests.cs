@@ -103,12 +103,16 @@ namespace DriverApp.Tests
         public void TheSignatureControlKeepsTheSignatureAsItsAnswer()
         {
             var lAnswer = new VCAnswer();
-            Host(() => new VCSignatureControl(false, lAnswer));
+            VCSignatureControl lControl = Host(() => new VCSignatureControl(false, lAnswer));
+            Assert.True(lControl.Children[1].Bounds.Left >= lControl.Children[0].Bounds.Right);
+            Assert.True(lControl.Children[2].Bounds.Top >= lControl.Children[1].Bounds.Bottom);
 
             mSession.Do("tap {(SIGN)}", "draw {touch area} 5,5 25,25", "tap {(CONFIRM)}");
 
             Assert.Contains("\"Points\"", lAnswer.Response.ToString());
             Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<SignatureModel>(lAnswer.Response.ToString()).Lines);
+            Host(() => new VCSignatureControl(true, lAnswer));
+            Assert.Contains("(SIGN) disabled", mSession.Screen);
         }
 
         [Fact]
@@ -119,6 +123,7 @@ namespace DriverApp.Tests
             mSession.Phone.Thread.Invoke(() => { lList.Add("A", 1); lList.Add("B", 2); lList.Add("C", 4); return true; });
 
             mSession.Do("show", "type 1 on", "type 3 on");
+            Assert.True(lList.Children[1].Bounds.Left >= lList.Children[0].Bounds.Right);
             Assert.Equal(5, lAnswer.Response);
             mSession.Do("type 1 off");
             Assert.Equal(4, lAnswer.Response);
@@ -127,19 +132,24 @@ namespace DriverApp.Tests
             mSession.Do("type 2 on");
             Assert.Equal(2, lAnswer.Response);
             Assert.Contains("[1] switch: off\nA\n[2] switch: on\nB\n[3] switch: off", mSession.Screen);
+            mSession.Do("type 2 off");
+            Assert.Equal(0, lAnswer.Response);
         }
 
         [Fact]
         public void TheSwitchControlAnswersOneForOnAndTwoForOff()
         {
             var lAnswer = Newtonsoft.Json.JsonConvert.DeserializeObject<VCAnswer>("{\"Response\":1}");
-            Host(() => new VCSwitchControl(false, lAnswer));
+            VCSwitchControl lControl = Host(() => new VCSwitchControl(false, lAnswer));
             Assert.Contains("switch: on", mSession.Screen);
+            Assert.True(lControl.Children[1].Bounds.Left >= lControl.Children[0].Bounds.Right);
 
             mSession.Do("type {switch} off");
             Assert.Equal(2, lAnswer.Response);
             mSession.Do("type {switch} on");
             Assert.Equal(1, lAnswer.Response);
+            Host(() => new VCSwitchControl(true, lAnswer));
+            Assert.Contains("\nswitch: on", mSession.Screen);
         }
 
         [Fact]

@@ -29,9 +29,10 @@ namespace DriverApp.Tests
         [Fact]
         public void ABrandAppliesItsOwnThemeAndDefaultNone()
         {
-            using (new AppSession().Start(BrandEnum.RennoMex))
+            using (new AppSession().WithServer().Start(BrandEnum.RennoMex))
             {
                 Assert.IsType<Themes.RennoMexTheme>(Application.Current.Resources.MergedDictionaries.Last());
+                Assert.NotNull(App.Api.GetAccountLogo().Result);
             }
             using (new AppSession().Start())
             {
