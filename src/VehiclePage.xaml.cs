@@ -59,8 +59,7 @@ namespace DriverApp
 
         private async void TxtSearch_Submit(object sender, EventArgs e)
         {
-            if (actLoading.IsRunning)
-                return;
+            bool lBusy = actLoading.IsRunning;
             try
             {
                 if (!actLoading.IsRunning)
@@ -92,7 +91,8 @@ namespace DriverApp
             }
             finally
             {
-                actLoading.IsRunning = false;
+                if (!lBusy)
+                    actLoading.IsRunning = false;
             }
         }
         private async void LPage_VehicleSelected(bool Result, VehicleModel Vehicle, bool CompletedChecks)

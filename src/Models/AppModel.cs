@@ -980,8 +980,7 @@ namespace DriverApp.Models
         {
             bool lResult = false;
             MessageQueue lValue;
-            if (mPauseQ)
-                return lResult;
+            bool lPaused = mPauseQ;
             try
             {
                 if (!mPauseQ)
@@ -1025,7 +1024,8 @@ namespace DriverApp.Models
             }
             finally
             {
-                mPauseQ = false;
+                if (!lPaused)
+                    mPauseQ = false;
             }
             return lResult;
         }
