@@ -90,7 +90,7 @@ namespace DriverApp
         {
             get
             {
-                if ((Object)mDefaultImage == null)
+                if (mDefaultImage == null)
                 {
                     mDefaultImage = new Xamarin.Forms.Image();
 

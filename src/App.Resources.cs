@@ -1,4 +1,3 @@
-using DriverApp;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -23,19 +22,11 @@ namespace DriverApp
                 return;
             }
         this.Resources.Add(new global::Xamarin.Forms.ResourceDictionary {
-            {
-(global::System.String)"ButtColor"
-                , new Color(0.627450999f, 0.627450999f, 0.627450999f, 1f) },
-            {
-(global::System.String)"ButtTextColor"
-                , new Color(0.200000003f, 0.200000003f, 0.200000003f, 1f) },
-            {
-(global::System.String)"PageColor"
-                , new Color(0.937254906f, 0.937254906f, 0.937254906f, 1f) },
-            {"DarkPageColor", new Color(9.37254906E-1f, 9.37254906E-1f, 9.37254906E-1f, 1f)},
-            {
-(global::System.String)"FairlyDark"
-                , new Color(0.874509811f, 0.874509811f, 0.874509811f, 1f) },
+            {"ButtColor", new Color(0.627450999f, 0.627450999f, 0.627450999f, 1f) },
+            {"ButtTextColor", new Color(0.200000003f, 0.200000003f, 0.200000003f, 1f) },
+            {"PageColor", new Color(0.937254906f, 0.937254906f, 0.937254906f, 1f) },
+            {"DarkPageColor", new Color(0.937254906f, 0.937254906f, 0.937254906f, 1f)},
+            {"FairlyDark", new Color(0.874509811f, 0.874509811f, 0.874509811f, 1f) },
             {"TransDarkPageColor", new Color(0.211764708f, 0.211764708f, 0.211764708f, 0.627450999f)},
             {"TextColor", new Color(0, 0, 0, 1f)},
             {"PlaceholderColor", new Color(0.333333343f, 0.333333343f, 0.333333343f, 1f)},
