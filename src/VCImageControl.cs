@@ -273,9 +273,9 @@ namespace DriverApp
                 {
                     if (mImageLayout.Children.Count > 1)
                     {
-                        var c = (Image)mImageLayout.Children[mImageLayout.Children.Count - 1];
+                        var lIcon = mImageLayout.Children[mImageLayout.Children.Count - 1];
                         mImageLayout.Children.RemoveAt(mImageLayout.Children.Count - 1);
-                        mImageLayout.Children.Add(c, new Rectangle(new Point(p.X - 8, p.Y - 8), new Size(16, 16)), AbsoluteLayoutFlags.None);
+                        mImageLayout.Children.Add(lIcon, new Rectangle(new Point(p.X - 8, p.Y - 8), new Size(16, 16)), AbsoluteLayoutFlags.None);
                         mDefect.Position.X = relativeX;
                         mDefect.Position.Y = relativeY;
                     }

@@ -82,7 +82,6 @@ namespace DriverApp.Models
                 StartedAt = DateTime.Now;
                 if (Template.Pages.Count > 0)
                 {
-                    var page = Template.Pages[mPageIndex];
                     foreach (var p in Template.Pages)
                         foreach (var s in p.Sections)
                             foreach (var q in s.Questions)
@@ -111,8 +110,6 @@ namespace DriverApp.Models
                 mIndex--;
                 mPageIndex--;
                 mQuestionIndex = 0;
-
-                var page = Template.Pages[mPageIndex];
             }
             catch (Exception Ex)
             {
@@ -130,7 +127,6 @@ namespace DriverApp.Models
                 {
                     return false;
                 }
-                var page = Template.Pages[mPageIndex];
                 return true;
             }
             catch (Exception Ex)
@@ -157,14 +153,13 @@ namespace DriverApp.Models
 
 
                 if (App.LocationAllowed)
-                    if (App.LocationAllowed)
-                        if (App.CurrentLocation != null)
-                            if (App.CurrentLocation.ValidCoordinates)
-                            {
-                                Latitude = App.CurrentLocation.Latitude;
-                                Longitude = App.CurrentLocation.Longitude;
+                    if (App.CurrentLocation != null)
+                        if (App.CurrentLocation.ValidCoordinates)
+                        {
+                            Latitude = App.CurrentLocation.Latitude;
+                            Longitude = App.CurrentLocation.Longitude;
 
-                            }
+                        }
 
                 Template = null;
             }
@@ -179,10 +174,6 @@ namespace DriverApp.Models
             var result = new List<GeneralPhotoModel>();
             try
             {
-                var str = JsonConvert.SerializeObject(this);
-
-                result = new List<GeneralPhotoModel>();
-
                 foreach (var x in Answers)
                 {
                     if (x.Photo != null)
@@ -217,8 +208,6 @@ namespace DriverApp.Models
                     }
                     x.PhotoBase64 = null;
                 }
-
-                var str1 = App.Api.SerializeContent(this);
             }
             catch (Exception Ex)
             {
