@@ -451,10 +451,10 @@ namespace DriverApp
 
         private void TakePhoto_Tapped(object sender, EventArgs e)
         {
-            ICameraAccess c = DependencyService.Get<ICameraAccess>();
+            ICameraAccess lCamera = DependencyService.Get<ICameraAccess>();
 
-            if (c != null)
-                c.TakePhoto();
+            if (lCamera != null)
+                lCamera.TakePhoto();
         }
 
         private async void Previous_Clicked(object sender, EventArgs e)

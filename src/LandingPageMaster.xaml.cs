@@ -152,10 +152,10 @@ namespace DriverApp
             {
                 VehicleModel vmodel = DriverApp.App.Api.ActiveVehicle;
                 // This is the pending upload count. It stays 0 when MQ is null.
-                int I = 0;
+                int Uploads = 0;
                 if (DriverApp.App.Api.MQ != null)
                 {
-                    I = DriverApp.App.Api.MQ.Count;
+                    Uploads = DriverApp.App.Api.MQ.Count;
                 }
                 MenuItems = new System.Collections.ObjectModel.ObservableCollection<LandingPageMenuItem>();
                 
@@ -197,7 +197,7 @@ namespace DriverApp
                 MenuItems.Add(new LandingPageMenuItem { Id = 2, Image = "MESSAGE.png", FAImage = "\uf0e0", Title = "MESSAGING", });
                 // The count is taken once, when the menu is built. When it is 0 the row stays in
                 // MenuItems; only its content is hidden through the IsVisible binding.
-                MenuItems.Add(new LandingPageMenuItem { Id = 7, Image = "MESSAGE.png", FAImage = "\uf658", Title = "PENDING UPLOADS (" + I.ToString() + ")", IsVisible = I > 0 });
+                MenuItems.Add(new LandingPageMenuItem { Id = 7, Image = "MESSAGE.png", FAImage = "\uf658", Title = "PENDING UPLOADS (" + Uploads.ToString() + ")", IsVisible = Uploads > 0 });
                 MenuItems.Add(new LandingPageMenuItem { Id = 3, Image = "SIGNOUT.png", FAImage = "\uf08b", Title = "SIGN OUT", });
             }
 

@@ -107,18 +107,18 @@ namespace DriverApp
 
         private string GenerateUID()
         {
-            string s = "";
+            string lUID = "";
             try
             {
                 string guid = Guid.NewGuid().ToString();
-                MD5 s1 = MD5.Create();
+                MD5 lHasher = MD5.Create();
                 byte[] bytes = Encoding.ASCII.GetBytes(guid);
-                bytes = s1.ComputeHash(bytes);
+                bytes = lHasher.ComputeHash(bytes);
                 for (int i = 0; i < bytes.Length; i++)
-                    s += bytes[i].ToString("x2");
+                    lUID += bytes[i].ToString("x2");
             }
             catch { }
-            return s;
+            return lUID;
         }
 
         private async void ForgotPassword(object sender, EventArgs e)

@@ -166,7 +166,7 @@ namespace DriverApp
         {
             MessageModel oMessage = new MessageModel();
             int iResult = 0;
-            BaseModel o;
+            BaseModel oRecipient;
 
             try
             {
@@ -184,16 +184,16 @@ namespace DriverApp
                     // Check for recipient if not a reply
                     if(mThread == null)
                     {
-                        o = null;
+                        oRecipient = null;
                         if (cmbRecipient.SelectedItem is BaseModel)
-                            o = (BaseModel)cmbRecipient.SelectedItem;
+                            oRecipient = (BaseModel)cmbRecipient.SelectedItem;
 
-                        if(o != null && o.ID > 0)
+                        if(oRecipient != null && oRecipient.ID > 0)
                         {
                             oMessage.Thread = 0;
                             oMessage.Driver = App.Api.ActiveLogin.ID;
-                            oMessage.Admin = o.ID;
-                            oMessage.Name = o.Name;
+                            oMessage.Admin = oRecipient.ID;
+                            oMessage.Name = oRecipient.Name;
                             oMessage.SentAt = DateTime.Now;
                             oMessage.Message = txtMessage.Text;
 

@@ -87,8 +87,8 @@ namespace DriverApp
                     CacheModel Cache = await App.Api.Storage.LoadFromStorage();
                     if (Cache.Login != null)
                     {
-                        DriverLogoModel Theme = await App.Api.Storage.LoadAccountLogoFromStorage(Cache.Login.ID);
-                        App.Api.UseTheme(Theme.Theme);
+                        DriverLogoModel Logo = await App.Api.Storage.LoadAccountLogoFromStorage(Cache.Login.ID);
+                        App.Api.UseTheme(Logo.Theme);
                     }
                 }
                 // The theme and override flag are already applied here, so they stay applied if

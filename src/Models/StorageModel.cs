@@ -101,9 +101,9 @@ namespace DriverApp.Models
                 IFile file = await folder.CreateFileAsync("DriverLogo.json", CreationCollisionOption.OpenIfExists);
 
                 var lToken = await file.ReadAllTextAsync();
-                var Theme = JsonConvert.DeserializeObject<DriverLogoModel>(lToken);
-                if ((Theme != null) && (Theme.ID == Driver))
-                    mLogoCache = Theme;
+                var lLogo = JsonConvert.DeserializeObject<DriverLogoModel>(lToken);
+                if ((lLogo != null) && (lLogo.ID == Driver))
+                    mLogoCache = lLogo;
                 else
                     mLogoCache = null;
 
@@ -141,9 +141,9 @@ namespace DriverApp.Models
                 IFile file = await folder.CreateFileAsync("AccountLogo.json", CreationCollisionOption.OpenIfExists);
 
                 var lToken = await file.ReadAllTextAsync();
-                var Theme = JsonConvert.DeserializeObject<DriverLogoModel>(lToken);
-                if ((Theme != null) && (Theme.ID == Driver))
-                    mAccountLogoCache = Theme;
+                var lLogo = JsonConvert.DeserializeObject<DriverLogoModel>(lToken);
+                if ((lLogo != null) && (lLogo.ID == Driver))
+                    mAccountLogoCache = lLogo;
                 else
                     mAccountLogoCache = null;
 
