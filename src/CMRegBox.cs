@@ -27,7 +27,7 @@ namespace DriverApp
             this.BackgroundColor = Color.FromHex("2053ab");
             this.Padding = new Thickness(0, 5, 5, 5);
             mGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(30) });
-            mGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
+            mGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Star });
 
             mLabel.Text = "GB";
             mLabel.HorizontalOptions = LayoutOptions.Fill;

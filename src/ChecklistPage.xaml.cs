@@ -110,7 +110,7 @@ namespace DriverApp
 
                                 for (int i = 0; i < mPage.Sections.Count; i++)
                                 {
-                                    mChecklist.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
+                                    mChecklist.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
 
                                     VCSection lSection = mPage.Sections[i];
 
@@ -169,7 +169,7 @@ namespace DriverApp
                                 lGrd.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(30) });
 
                                 lGrd.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(40) });
-                                lGrd.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
+                                lGrd.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Star });
                                 lGrd.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(100) });
                                 lGrd.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(100) });
 

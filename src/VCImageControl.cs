@@ -33,11 +33,11 @@ namespace DriverApp
                 Frame lFrameOuter = new Frame { Margin = new Thickness(0, 0, 0, 5), Padding = new Thickness(0, 0, 0, 0), CornerRadius = 5 };
                 Frame lFrameInner = new Frame { Margin = new Thickness(0, 0, 0, 0), Padding = new Thickness(0, 0, 0, 0), CornerRadius = 5, HeightRequest = 150 };
                 Grid lGrid = new Grid { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill };
-                lGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                lGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
                 lGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(130, GridUnitType.Absolute) });
                 Grid lImageGrid = new Grid { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.FillAndExpand, Padding = new Thickness(0, 0, 0, 0), Margin = new Thickness(0, 0, 0, 0) };
                 lImageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60, GridUnitType.Absolute) });
-                lImageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                lImageGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
                 lImageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(32, GridUnitType.Absolute) });
                 Label lHeader = new Label { Text = "BODYWORK", Margin = new Thickness(10, 0, 0, 0), HorizontalOptions = LayoutOptions.Start, HorizontalTextAlignment = TextAlignment.Start };
                 lImageGrid.Children.Add(lHeader);
@@ -77,7 +77,7 @@ namespace DriverApp
                 Grid.SetRow(lFrameOuter, 0);
                 lGrid.Children.Add(lFrameInner);
                 Grid.SetRow(lFrameInner, 1);
-                this.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
+                this.RowDefinitions[0].Height = GridLength.Star;
                 this.Children.Add(lGrid);
                 Grid.SetColumnSpan(lGrid, 2);
 
@@ -211,7 +211,7 @@ namespace DriverApp
                         mImageLayout.Children.Add(img, new Rectangle(new Point(X, Y), new Size(16, 16)), AbsoluteLayoutFlags.None);
                         Grid grid = new Grid();
                         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
-                        grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                        grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                         Label lDefect = new Label { Text = o.ID.ToString() + ". " + o.Name };
                         grid.Children.Add(lDefect);
                         Grid.SetColumn(lDefect, 0);
@@ -304,7 +304,7 @@ namespace DriverApp
 
                     Grid grid = new Grid();
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
-                    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                     Label lDefect = new Label { Text = mDefect.ID.ToString() + ". " + lResult };
                     grid.Children.Add(lDefect);
                     Grid.SetColumn(lDefect, 0);

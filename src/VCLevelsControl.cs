@@ -13,7 +13,7 @@ namespace DriverApp
         private Image mGreenOverlay = new Image();
         private Image mAmberOverlay = new Image();
         private Image mRedOverlay = new Image();
-        private int mPhotoRequirements = 0;
+        private PhotoLevelsEnum mPhotoRequirements = 0;
 
         public VCLevelsControl(bool ReadOnly, VCAnswer Answer, VCQuestion Question) : base(ReadOnly, Answer)
         {
@@ -49,7 +49,7 @@ namespace DriverApp
 
             if (Question.PhotoRequired && Question.PhotoCriteria == 1)
             {
-                mPhotoRequirements = mPhotoRequirements | 1;
+                mPhotoRequirements = mPhotoRequirements | PhotoLevelsEnum.GreenPhoto;
                 mGreenOverlay.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Camera)));
             }
             else
@@ -88,7 +88,7 @@ namespace DriverApp
 
             if (Question.PhotoRequired && (Question.PhotoCriteria == 2 || Question.PhotoCriteria == 4))
             {
-                mPhotoRequirements = mPhotoRequirements | 2;
+                mPhotoRequirements = mPhotoRequirements | PhotoLevelsEnum.AmberPhoto;
 
                 mAmberOverlay.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Camera)));
             }
@@ -126,7 +126,7 @@ namespace DriverApp
             
             if (Question.PhotoRequired && (Question.PhotoCriteria == 3 || Question.PhotoCriteria == 4))
             {
-                mPhotoRequirements = mPhotoRequirements | 4;
+                mPhotoRequirements = mPhotoRequirements | PhotoLevelsEnum.RedPhoto;
                 mRedOverlay.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(Convert.FromBase64String(App.Camera)));
             }
             else
@@ -176,7 +176,7 @@ namespace DriverApp
 
                 if(OnPhotoRequired != null)
                 {
-                    if((mPhotoRequirements & 1) > 0)
+                    if((mPhotoRequirements & PhotoLevelsEnum.GreenPhoto) > 0)
                     {
                         OnPhotoRequired(mAnswer, null);
                     }
@@ -202,7 +202,7 @@ namespace DriverApp
 
                 if (OnPhotoRequired != null)
                 {
-                    if ((mPhotoRequirements & 2) > 0)
+                    if ((mPhotoRequirements & PhotoLevelsEnum.AmberPhoto) > 0)
                     {
                         OnPhotoRequired(mAnswer, null);
                     }
@@ -228,7 +228,7 @@ namespace DriverApp
 
                 if (OnPhotoRequired != null)
                 {
-                    if ((mPhotoRequirements & 4) > 0)
+                    if ((mPhotoRequirements & PhotoLevelsEnum.RedPhoto) > 0)
                     {
                         OnPhotoRequired(mAnswer, null);
                     }

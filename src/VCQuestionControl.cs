@@ -26,7 +26,7 @@ namespace DriverApp
         public VCQuestionControl(bool ReadOnly, VCAnswer Answer)
 		{
 			mIsReadOnly = ReadOnly;
-			this.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
+			this.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Star });
 			this.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(2, GridUnitType.Star) });
             // The single auto-height row sizes to the taller of the prompt and the answer control.
             this.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(0, GridUnitType.Auto) });
